@@ -1,0 +1,454 @@
+using System;
+using System.Collections;
+using System.Text;
+using System.Windows.Forms;
+using ADClassListShim.Sample;
+using System.Diagnostics;
+
+namespace ADClassListShim
+{
+    static class Program
+    {
+
+        /// <summary>
+        /// The ANSI entry points are used, so characters outside the system code page are not kept
+        /// when values are read from or written to the INI file.
+        /// </summary>
+        [System.Runtime.InteropServices.DllImport("KERNEL32.DLL", EntryPoint = "GetPrivateProfileStringA",
+    CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        static extern int GetPrivateProfileString(
+               string lpApplicationName,
+               string lpKeyName,
+               string lpDefault,
+               System.Text.StringBuilder lpReturnedString,
+               int nSize,
+               string lpFileName);
+
+
+        [System.Runtime.InteropServices.DllImport("KERNEL32.DLL", EntryPoint = "WritePrivateProfileStringA",
+       CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+        static extern int WritePrivateProfileString(
+                string lpApplicationName,
+                string lpKeyName,
+                string lpDefault,
+                string lpFileName);
+
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            // A single service client is used for every lookup, including the fallback call after
+            // a failed Ex lookup.
+            CLWSLibrary myLib = new CLWSLibrary();
+
+            // The INI file in the temp folder is both the request and the reply. The caller puts
+            // LookupType and LookupKey in section LS_ADClassListShim, and results are written to a
+            // section named after the lookup key.
+            string appExe = System.IO.Path.GetTempPath() + @"ADClassListShim.ini";
+            StringBuilder returndString = new StringBuilder(255);
+            StringBuilder ncadName = new StringBuilder(255);
+            bool bResult = false;
+
+            // The 255 passed as nSize matches the StringBuilder capacity; longer values come back
+            // cut short by the API rather than failing.
+            GetPrivateProfileString("LS_ADClassListShim", "LookupType", "", returndString, 255, appExe);
+            GetPrivateProfileString("LS_ADClassListShim", "LookupKey", "", ncadName, 255, appExe);
+
+            try
+            {
+                // Both keys default to the empty string, so a missing file, section or key leaves
+                // the buffer empty and nothing is looked up or written back.
+                if (returndString.Length > 0 && ncadName.Length > 0)
+                {
+                    if (returndString.ToString().Equals("ClassesByLoginName"))
+                    {
+                        int iindex = 0;
+                        try
+                        {
+                            // The returned collection is copied into an ArrayList so it can be
+                            // walked with ClassInfo as the element type.
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginNameEx(ncadName.ToString()));
+
+                            foreach (ClassInfo ergebnis in resultList)
+                            {
+                                // Keys start at Class_0 and follow the order in which the service
+                                // returned the classes.
+                                string key = string.Format("Class_{0}", iindex);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+
+                                // The post-increment here, not on the Class_N key, keeps each name
+                                // and its id under the same index, for example Class_0 and
+                                // Class_0_Id, then Class_1 and Class_1_Id.
+                                key = string.Format("Class_{0}_Id", iindex++);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+
+                                Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
+
+                               
+                            }
+                            
+                        }
+                        catch(Exception) {
+                            // Any exception from the Ex lookup, including one thrown partway
+                            // through the loop, is treated like an empty result so the fallback
+                            // below runs instead of the outer error handler.
+                            iindex = 0;
+                        }
+
+                        // An empty result from the Ex call and a failure of the Ex call both leave
+                        // iindex at 0, so either case sets bResult and the name-only call below is
+                        // used as a fallback.
+                        if (iindex == 0)
+                        {
+                            bResult = true;
+                        }
+                       
+
+                    }
+
+                    else if (returndString.ToString().Equals("ClassesByMachineName"))
+                    {
+                         int iindex = 0;
+                        try
+                        {
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineNameEx(ncadName.ToString()));
+
+                            foreach (ClassInfo ergebnis in resultList)
+                            {
+                                string key = string.Format("Class_{0}", iindex);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+
+                                key = string.Format("Class_{0}_Id", iindex++);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+
+                                Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
+                                
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            iindex = 0;
+                        }
+
+                        if (iindex == 0)
+                        {
+                            bResult = true;
+                        }
+
+                    }
+
+                    else if (returndString.ToString().Equals("ClassesByADName"))
+                    {
+                         int iindex = 0;
+                        try
+                        {
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByADNameEx(ncadName.ToString()));
+
+                            foreach (ClassInfo ergebnis in resultList)
+                            {
+                                string key = string.Format("Class_{0}", iindex);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+
+                                key = string.Format("Class_{0}_Id", iindex++);
+                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+
+                                Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
+                                
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            iindex = 0;
+                        }
+
+                        if (iindex == 0)
+                        {
+                            bResult = true;
+                        }
+
+                    }
+
+                // This second chain is still inside the non-empty check above, so it runs only
+                // when both LookupType and LookupKey were read. For the three Classes lookups it
+                // writes only the Class_N keys, without Class_N_Id, and only when bResult shows
+                // the Ex call produced nothing.
+                if (returndString.ToString().Equals("ClassesByLoginName"))
+                {
+                    if (bResult)
+                    {
+                        // When the Ex call failed after writing some entries, those Class_N and
+                        // Class_N_Id keys stay in the file and the keys written here overwrite the
+                        // Class_N names from index 0 upward.
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginName(ncadName.ToString()));
+
+                        int iindex = 0;
+                        foreach (String ergebnis in resultList)
+                        {
+                            string key = string.Format("Class_{0}", iindex++);
+                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                            Trace.WriteLine(ergebnis);
+                        }
+                    }
+                }
+
+                else if (returndString.ToString().Equals("ClassesByMachineName"))
+                {
+                    if (bResult)
+                    {
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineName(ncadName.ToString()));
+
+                        int iindex = 0;
+                        foreach (String ergebnis in resultList)
+                        {
+                            string key = string.Format("Class_{0}", iindex++);
+                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                            Trace.WriteLine(ergebnis);
+                        }
+                    }
+
+                }
+                else if (returndString.ToString().Equals("ClassesByADName"))
+                {
+                    if (bResult)
+                    {
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByADName(ncadName.ToString()));
+
+                        int iindex = 0;
+                        foreach (String ergebnis in resultList)
+                        {
+                            string key = string.Format("Class_{0}", iindex++);
+                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                            Trace.WriteLine(ergebnis);
+                        }
+                    }
+
+                }
+                else if (returndString.ToString().Equals("StudentLoginNamesForClassId"))
+                {
+                    // Student lookups number their keys from Student_0 in the order the service
+                    // returned them. Keys left over from an earlier, longer run in the same
+                    // section are not removed.
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClassId(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+
+
+                }
+                else if (returndString.ToString().Equals("StudentMachineNamesForClassId"))
+                {
+                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClassId(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+
+                }
+                else if (returndString.ToString().Equals("StudentADNamesForClassId"))
+                {
+                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClassId(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+                }
+                else if (returndString.ToString().Equals("StudentLoginNamesForClass"))
+                {
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+                }
+                else if (returndString.ToString().Equals("StudentMachineNamesForClass"))
+                {
+                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClass(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+                }
+                else if (returndString.ToString().Equals("StudentADNamesForClass"))
+                {
+                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClass(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+                }
+                else if (returndString.ToString().Equals("Students"))
+                {
+                    // Students is another name for StudentLoginNamesForClass and calls the same
+                    // method.
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(ncadName.ToString()));
+
+                    int iindex = 0;
+                    foreach (String ergebnis in resultList)
+                    {
+                        string key = string.Format("Student_{0}", iindex++);
+                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+
+                        Trace.Write(ergebnis);
+                    }
+                }
+                else if (returndString.ToString().Equals("StudentInfoByADName"))
+                {
+                    // Each StudentInfo lookup writes its four values under fixed key names, so a
+                    // second lookup for the same key replaces the first rather than adding
+                    // entries.
+                    StudentInfo ergebnis = myLib.GetStudentInfoByADName(ncadName.ToString());
+
+                    string key = "StudentInfo_IPAddress";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastaddress);
+
+                    key = "StudentInfo_Channel";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastChannel);
+
+                    key = "StudentInfo_Port";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastPort);
+
+                    key = "StudentInfo_LastLoadTime";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastloadtime);
+
+                }
+                else if (returndString.ToString().Equals("StudentInfoByMachineName"))
+                {
+                    StudentInfo ergebnis = myLib.GetStudentInfoByMachineName(ncadName.ToString());
+
+                    string key = "StudentInfo_IPAddress";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastaddress);
+
+                    key = "StudentInfo_Channel";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastChannel);
+
+                    key = "StudentInfo_Port";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastPort);
+
+                    key = "StudentInfo_LastLoadTime";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastloadtime);
+
+                }
+                else if (returndString.ToString().Equals("StudentInfoByLoginName"))
+                {
+                    StudentInfo ergebnis = myLib.GetStudentInfoByLoginName(ncadName.ToString());
+
+                    string key = "StudentInfo_IPAddress";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastaddress);
+
+                    key = "StudentInfo_Channel";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastChannel);
+
+                    key = "StudentInfo_Port";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastPort);
+
+                    key = "StudentInfo_LastLoadTime";
+                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+
+                    Trace.Write(ergebnis._lastloadtime);
+
+
+                }
+                 else if (returndString.ToString().Equals("ChannelForTeacher"))
+                {
+                    // The channel number is written as its decimal text under the Channel key.
+                    int ergebnis = myLib.GetTeacherChannel(ncadName.ToString());
+
+                    WritePrivateProfileString(ncadName.ToString(), "Channel", ergebnis.ToString(), appExe);
+
+                    Trace.Write(ergebnis);
+                }
+                 else if (returndString.ToString().Equals("HomeFolderForStudent"))
+                {
+                    // The folder string is written as returned, under the Folder key.
+                    string ergebnis = myLib.GetHomeFolder(ncadName.ToString());
+
+                    WritePrivateProfileString(ncadName.ToString(), "Folder", ergebnis, appExe);
+
+                    Trace.Write(ergebnis);
+
+                }
+                }
+            }
+            catch (Exception e)
+            {
+                // Network failures are reported with the fixed code 4 so the caller can tell them
+                // apart from other errors, which are written as the exception message. Both go
+                // under the Error key in the section named after the lookup key.
+                if (e is System.Net.WebException)
+                {
+                    WritePrivateProfileString(ncadName.ToString(), "Error", "4", appExe);
+                }
+                else
+                {
+                    WritePrivateProfileString(ncadName.ToString(), "Error", e.Message, appExe);
+                }
+
+                Trace.Write(e.Message);
+            }
+           
+            // Results reach the caller only through the INI file. No exit code is set for success
+            // or failure.
+            Application.Exit();
+
+        }
+    }
+}
