@@ -48,42 +48,42 @@ namespace ADClassListShim
             // LookupType and LookupKey in section LS_ADClassListShim, and results are written to a
             // section named after the lookup key.
             string appExe = System.IO.Path.GetTempPath() + @"ADClassListShim.ini";
-            StringBuilder returndString = new StringBuilder(255);
-            StringBuilder ncadName = new StringBuilder(255);
+            StringBuilder lookupType = new StringBuilder(255);
+            StringBuilder lookupKey = new StringBuilder(255);
             bool bResult = false;
 
             // The 255 passed as nSize matches the StringBuilder capacity; longer values come back
             // cut short by the API rather than failing.
-            GetPrivateProfileString("LS_ADClassListShim", "LookupType", "", returndString, 255, appExe);
-            GetPrivateProfileString("LS_ADClassListShim", "LookupKey", "", ncadName, 255, appExe);
+            GetPrivateProfileString("LS_ADClassListShim", "LookupType", "", lookupType, 255, appExe);
+            GetPrivateProfileString("LS_ADClassListShim", "LookupKey", "", lookupKey, 255, appExe);
 
             try
             {
                 // Both keys default to the empty string, so a missing file, section or key leaves
                 // the buffer empty and nothing is looked up or written back.
-                if (returndString.Length > 0 && ncadName.Length > 0)
+                if (lookupType.Length > 0 && lookupKey.Length > 0)
                 {
-                    if (returndString.ToString().Equals("ClassesByLoginName"))
+                    if (lookupType.ToString().Equals("ClassesByLoginName"))
                     {
                         int iindex = 0;
                         try
                         {
                             // The returned collection is copied into an ArrayList so it can be
                             // walked with ClassInfo as the element type.
-                            ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginNameEx(ncadName.ToString()));
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginNameEx(lookupKey.ToString()));
 
                             foreach (ClassInfo ergebnis in resultList)
                             {
                                 // Keys start at Class_0 and follow the order in which the service
                                 // returned the classes.
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
 
                                 // The post-increment here, not on the Class_N key, keeps each name
                                 // and its id under the same index, for example Class_0 and
                                 // Class_0_Id, then Class_1 and Class_1_Id.
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
 
@@ -109,20 +109,20 @@ namespace ADClassListShim
 
                     }
 
-                    else if (returndString.ToString().Equals("ClassesByMachineName"))
+                    else if (lookupType.ToString().Equals("ClassesByMachineName"))
                     {
                          int iindex = 0;
                         try
                         {
-                            ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineNameEx(ncadName.ToString()));
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineNameEx(lookupKey.ToString()));
 
                             foreach (ClassInfo ergebnis in resultList)
                             {
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
 
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
                                 
@@ -140,20 +140,20 @@ namespace ADClassListShim
 
                     }
 
-                    else if (returndString.ToString().Equals("ClassesByADName"))
+                    else if (lookupType.ToString().Equals("ClassesByADName"))
                     {
                          int iindex = 0;
                         try
                         {
-                            ArrayList resultList = new ArrayList(myLib.GetClassListsByADNameEx(ncadName.ToString()));
+                            ArrayList resultList = new ArrayList(myLib.GetClassListsByADNameEx(lookupKey.ToString()));
 
                             foreach (ClassInfo ergebnis in resultList)
                             {
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
 
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(ncadName.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
                                 
@@ -175,253 +175,253 @@ namespace ADClassListShim
                 // when both LookupType and LookupKey were read. For the three Classes lookups it
                 // writes only the Class_N keys, without Class_N_Id, and only when bResult shows
                 // the Ex call produced nothing.
-                if (returndString.ToString().Equals("ClassesByLoginName"))
+                if (lookupType.ToString().Equals("ClassesByLoginName"))
                 {
                     if (bResult)
                     {
                         // When the Ex call failed after writing some entries, those Class_N and
                         // Class_N_Id keys stay in the file and the keys written here overwrite the
                         // Class_N names from index 0 upward.
-                        ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginName(ncadName.ToString()));
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByLoginName(lookupKey.ToString()));
 
                         int iindex = 0;
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                             Trace.WriteLine(ergebnis);
                         }
                     }
                 }
 
-                else if (returndString.ToString().Equals("ClassesByMachineName"))
+                else if (lookupType.ToString().Equals("ClassesByMachineName"))
                 {
                     if (bResult)
                     {
-                        ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineName(ncadName.ToString()));
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineName(lookupKey.ToString()));
 
                         int iindex = 0;
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                             Trace.WriteLine(ergebnis);
                         }
                     }
 
                 }
-                else if (returndString.ToString().Equals("ClassesByADName"))
+                else if (lookupType.ToString().Equals("ClassesByADName"))
                 {
                     if (bResult)
                     {
-                        ArrayList resultList = new ArrayList(myLib.GetClassListsByADName(ncadName.ToString()));
+                        ArrayList resultList = new ArrayList(myLib.GetClassListsByADName(lookupKey.ToString()));
 
                         int iindex = 0;
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                             Trace.WriteLine(ergebnis);
                         }
                     }
 
                 }
-                else if (returndString.ToString().Equals("StudentLoginNamesForClassId"))
+                else if (lookupType.ToString().Equals("StudentLoginNamesForClassId"))
                 {
                     // Student lookups number their keys from Student_0 in the order the service
                     // returned them. Keys left over from an earlier, longer run in the same
                     // section are not removed.
-                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClassId(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClassId(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
 
 
                 }
-                else if (returndString.ToString().Equals("StudentMachineNamesForClassId"))
+                else if (lookupType.ToString().Equals("StudentMachineNamesForClassId"))
                 {
-                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClassId(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClassId(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
 
                 }
-                else if (returndString.ToString().Equals("StudentADNamesForClassId"))
+                else if (lookupType.ToString().Equals("StudentADNamesForClassId"))
                 {
-                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClassId(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClassId(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
                 }
-                else if (returndString.ToString().Equals("StudentLoginNamesForClass"))
+                else if (lookupType.ToString().Equals("StudentLoginNamesForClass"))
                 {
-                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
                 }
-                else if (returndString.ToString().Equals("StudentMachineNamesForClass"))
+                else if (lookupType.ToString().Equals("StudentMachineNamesForClass"))
                 {
-                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClass(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentMachineNamesForClass(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
                 }
-                else if (returndString.ToString().Equals("StudentADNamesForClass"))
+                else if (lookupType.ToString().Equals("StudentADNamesForClass"))
                 {
-                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClass(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentADNamesForClass(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
                 }
-                else if (returndString.ToString().Equals("Students"))
+                else if (lookupType.ToString().Equals("Students"))
                 {
                     // Students is another name for StudentLoginNamesForClass and calls the same
                     // method.
-                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(ncadName.ToString()));
+                    ArrayList resultList = new ArrayList(myLib.GetStudentLoginNamesForClass(lookupKey.ToString()));
 
                     int iindex = 0;
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(ncadName.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
 
                         Trace.Write(ergebnis);
                     }
                 }
-                else if (returndString.ToString().Equals("StudentInfoByADName"))
+                else if (lookupType.ToString().Equals("StudentInfoByADName"))
                 {
                     // Each StudentInfo lookup writes its four values under fixed key names, so a
                     // second lookup for the same key replaces the first rather than adding
                     // entries.
-                    StudentInfo ergebnis = myLib.GetStudentInfoByADName(ncadName.ToString());
+                    StudentInfo ergebnis = myLib.GetStudentInfoByADName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastloadtime);
 
                 }
-                else if (returndString.ToString().Equals("StudentInfoByMachineName"))
+                else if (lookupType.ToString().Equals("StudentInfoByMachineName"))
                 {
-                    StudentInfo ergebnis = myLib.GetStudentInfoByMachineName(ncadName.ToString());
+                    StudentInfo ergebnis = myLib.GetStudentInfoByMachineName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastloadtime);
 
                 }
-                else if (returndString.ToString().Equals("StudentInfoByLoginName"))
+                else if (lookupType.ToString().Equals("StudentInfoByLoginName"))
                 {
-                    StudentInfo ergebnis = myLib.GetStudentInfoByLoginName(ncadName.ToString());
+                    StudentInfo ergebnis = myLib.GetStudentInfoByLoginName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(ncadName.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
 
                     Trace.Write(ergebnis._lastloadtime);
 
 
                 }
-                 else if (returndString.ToString().Equals("ChannelForTeacher"))
+                 else if (lookupType.ToString().Equals("ChannelForTeacher"))
                 {
                     // The channel number is written as its decimal text under the Channel key.
-                    int ergebnis = myLib.GetTeacherChannel(ncadName.ToString());
+                    int ergebnis = myLib.GetTeacherChannel(lookupKey.ToString());
 
-                    WritePrivateProfileString(ncadName.ToString(), "Channel", ergebnis.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Channel", ergebnis.ToString(), appExe);
 
                     Trace.Write(ergebnis);
                 }
-                 else if (returndString.ToString().Equals("HomeFolderForStudent"))
+                 else if (lookupType.ToString().Equals("HomeFolderForStudent"))
                 {
                     // The folder string is written as returned, under the Folder key.
-                    string ergebnis = myLib.GetHomeFolder(ncadName.ToString());
+                    string ergebnis = myLib.GetHomeFolder(lookupKey.ToString());
 
-                    WritePrivateProfileString(ncadName.ToString(), "Folder", ergebnis, appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Folder", ergebnis, appExe);
 
                     Trace.Write(ergebnis);
 
@@ -435,11 +435,11 @@ namespace ADClassListShim
                 // under the Error key in the section named after the lookup key.
                 if (e is System.Net.WebException)
                 {
-                    WritePrivateProfileString(ncadName.ToString(), "Error", "4", appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Error", "4", appExe);
                 }
                 else
                 {
-                    WritePrivateProfileString(ncadName.ToString(), "Error", e.Message, appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Error", e.Message, appExe);
                 }
 
                 Trace.Write(e.Message);
