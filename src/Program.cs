@@ -47,15 +47,15 @@ namespace ADClassListShim
             // The INI file in the temp folder is both the request and the reply. The caller puts
             // LookupType and LookupKey in section LS_ADClassListShim, and results are written to a
             // section named after the lookup key.
-            string appExe = System.IO.Path.GetTempPath() + @"ADClassListShim.ini";
+            string iniFile = System.IO.Path.GetTempPath() + @"ADClassListShim.ini";
             StringBuilder lookupType = new StringBuilder(255);
             StringBuilder lookupKey = new StringBuilder(255);
             bool bResult = false;
 
             // The 255 passed as nSize matches the StringBuilder capacity; longer values come back
             // cut short by the API rather than failing.
-            GetPrivateProfileString("LS_ADClassListShim", "LookupType", "", lookupType, 255, appExe);
-            GetPrivateProfileString("LS_ADClassListShim", "LookupKey", "", lookupKey, 255, appExe);
+            GetPrivateProfileString("LS_ADClassListShim", "LookupType", "", lookupType, 255, iniFile);
+            GetPrivateProfileString("LS_ADClassListShim", "LookupKey", "", lookupKey, 255, iniFile);
 
             try
             {
@@ -77,13 +77,13 @@ namespace ADClassListShim
                                 // Keys start at Class_0 and follow the order in which the service
                                 // returned the classes.
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), iniFile);
 
                                 // The post-increment here, not on the Class_N key, keeps each name
                                 // and its id under the same index, for example Class_0 and
                                 // Class_0_Id, then Class_1 and Class_1_Id.
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), iniFile);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
 
@@ -119,10 +119,10 @@ namespace ADClassListShim
                             foreach (ClassInfo ergebnis in resultList)
                             {
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), iniFile);
 
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), iniFile);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
                                 
@@ -150,10 +150,10 @@ namespace ADClassListShim
                             foreach (ClassInfo ergebnis in resultList)
                             {
                                 string key = string.Format("Class_{0}", iindex);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classname.ToString(), iniFile);
 
                                 key = string.Format("Class_{0}_Id", iindex++);
-                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), appExe);
+                                WritePrivateProfileString(lookupKey.ToString(), key, ergebnis.classid.ToString(), iniFile);
 
                                 Trace.WriteLine(ergebnis.classname.ToString() + ergebnis.classid.ToString());
                                 
@@ -188,7 +188,7 @@ namespace ADClassListShim
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                             Trace.WriteLine(ergebnis);
                         }
@@ -205,7 +205,7 @@ namespace ADClassListShim
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                             Trace.WriteLine(ergebnis);
                         }
@@ -222,7 +222,7 @@ namespace ADClassListShim
                         foreach (String ergebnis in resultList)
                         {
                             string key = string.Format("Class_{0}", iindex++);
-                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                            WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                             Trace.WriteLine(ergebnis);
                         }
@@ -240,7 +240,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -255,7 +255,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -269,7 +269,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -282,7 +282,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -295,7 +295,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -308,7 +308,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -323,7 +323,7 @@ namespace ADClassListShim
                     foreach (String ergebnis in resultList)
                     {
                         string key = string.Format("Student_{0}", iindex++);
-                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, appExe);
+                        WritePrivateProfileString(lookupKey.ToString(), key, ergebnis, iniFile);
 
                         Trace.Write(ergebnis);
                     }
@@ -336,22 +336,22 @@ namespace ADClassListShim
                     StudentInfo ergebnis = myLib.GetStudentInfoByADName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastloadtime);
 
@@ -361,22 +361,22 @@ namespace ADClassListShim
                     StudentInfo ergebnis = myLib.GetStudentInfoByMachineName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastloadtime);
 
@@ -386,22 +386,22 @@ namespace ADClassListShim
                     StudentInfo ergebnis = myLib.GetStudentInfoByLoginName(lookupKey.ToString());
 
                     string key = "StudentInfo_IPAddress";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastaddress.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastaddress);
 
                     key = "StudentInfo_Channel";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastChannel.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastChannel);
 
                     key = "StudentInfo_Port";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastPort.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastPort);
 
                     key = "StudentInfo_LastLoadTime";
-                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), key, ergebnis._lastloadtime.ToString(), iniFile);
 
                     Trace.Write(ergebnis._lastloadtime);
 
@@ -412,7 +412,7 @@ namespace ADClassListShim
                     // The channel number is written as its decimal text under the Channel key.
                     int ergebnis = myLib.GetTeacherChannel(lookupKey.ToString());
 
-                    WritePrivateProfileString(lookupKey.ToString(), "Channel", ergebnis.ToString(), appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Channel", ergebnis.ToString(), iniFile);
 
                     Trace.Write(ergebnis);
                 }
@@ -421,7 +421,7 @@ namespace ADClassListShim
                     // The folder string is written as returned, under the Folder key.
                     string ergebnis = myLib.GetHomeFolder(lookupKey.ToString());
 
-                    WritePrivateProfileString(lookupKey.ToString(), "Folder", ergebnis, appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Folder", ergebnis, iniFile);
 
                     Trace.Write(ergebnis);
 
@@ -435,11 +435,11 @@ namespace ADClassListShim
                 // under the Error key in the section named after the lookup key.
                 if (e is System.Net.WebException)
                 {
-                    WritePrivateProfileString(lookupKey.ToString(), "Error", "4", appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Error", "4", iniFile);
                 }
                 else
                 {
-                    WritePrivateProfileString(lookupKey.ToString(), "Error", e.Message, appExe);
+                    WritePrivateProfileString(lookupKey.ToString(), "Error", e.Message, iniFile);
                 }
 
                 Trace.Write(e.Message);
