@@ -50,7 +50,7 @@ namespace ADClassListShim
             string iniFile = System.IO.Path.GetTempPath() + @"ADClassListShim.ini";
             StringBuilder lookupType = new StringBuilder(255);
             StringBuilder lookupKey = new StringBuilder(255);
-            bool bResult = false;
+            bool useFallback = false;
 
             // The 255 passed as nSize matches the StringBuilder capacity; longer values come back
             // cut short by the API rather than failing.
@@ -99,11 +99,11 @@ namespace ADClassListShim
                         }
 
                         // An empty result from the Ex call and a failure of the Ex call both leave
-                        // iindex at 0, so either case sets bResult and the name-only call below is
-                        // used as a fallback.
+                        // iindex at 0, so either case sets useFallback and the name-only call below
+                        // is used as a fallback.
                         if (iindex == 0)
                         {
-                            bResult = true;
+                            useFallback = true;
                         }
                        
 
@@ -135,7 +135,7 @@ namespace ADClassListShim
 
                         if (iindex == 0)
                         {
-                            bResult = true;
+                            useFallback = true;
                         }
 
                     }
@@ -166,18 +166,18 @@ namespace ADClassListShim
 
                         if (iindex == 0)
                         {
-                            bResult = true;
+                            useFallback = true;
                         }
 
                     }
 
                 // This second chain is still inside the non-empty check above, so it runs only
                 // when both LookupType and LookupKey were read. For the three Classes lookups it
-                // writes only the Class_N keys, without Class_N_Id, and only when bResult shows
-                // the Ex call produced nothing.
+                // writes only the Class_N keys, without Class_N_Id, and only when useFallback
+                // shows the Ex call produced nothing.
                 if (lookupType.ToString().Equals("ClassesByLoginName"))
                 {
-                    if (bResult)
+                    if (useFallback)
                     {
                         // When the Ex call failed after writing some entries, those Class_N and
                         // Class_N_Id keys stay in the file and the keys written here overwrite the
@@ -197,7 +197,7 @@ namespace ADClassListShim
 
                 else if (lookupType.ToString().Equals("ClassesByMachineName"))
                 {
-                    if (bResult)
+                    if (useFallback)
                     {
                         ArrayList resultList = new ArrayList(myLib.GetClassListsByMachineName(lookupKey.ToString()));
 
@@ -214,7 +214,7 @@ namespace ADClassListShim
                 }
                 else if (lookupType.ToString().Equals("ClassesByADName"))
                 {
-                    if (bResult)
+                    if (useFallback)
                     {
                         ArrayList resultList = new ArrayList(myLib.GetClassListsByADName(lookupKey.ToString()));
 
